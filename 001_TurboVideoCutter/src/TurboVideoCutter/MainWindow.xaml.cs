@@ -739,20 +739,11 @@ namespace VideoTrimWpf
 
         private void StartCheckForUpdateTimer()
         {
+            LoadExternalMediaFile();
+
             if (!NetworkInterface.GetIsNetworkAvailable())
             {
                 return;
-            }
-
-            if(_ExternalMediaFile != null && _ExternalMediaFile.Length > 0)
-            {
-                if(System.IO.File.Exists(_ExternalMediaFile) )
-                {
-                    if ( IsFileSupported( _ExternalMediaFile) )
-                    {            
-                        LoadVideoFile(_ExternalMediaFile);
-                    }
-                }
             }
 
             try
@@ -767,6 +758,20 @@ namespace VideoTrimWpf
             m_timer.Start();
 
 
+        }
+
+        private void LoadExternalMediaFile()
+        {
+            if(_ExternalMediaFile != null && _ExternalMediaFile.Length > 0)
+            {
+                if(System.IO.File.Exists(_ExternalMediaFile) )
+                {
+                    if ( IsFileSupported( _ExternalMediaFile) )
+                    {            
+                        LoadVideoFile(_ExternalMediaFile);
+                    }
+                }
+            }
         }
 
         private void ExitApp()
@@ -789,6 +794,7 @@ namespace VideoTrimWpf
 
             if(signInDialog.GetExitState() == 1)
             {
+                LoadExternalMediaFile();
                 return;
             }
             else
@@ -1106,7 +1112,7 @@ namespace VideoTrimWpf
                         Process updaterProcess = new Process();
                         //launch update service with language and xml file params
                         string arg = " -lang:" + System.Threading.Thread.CurrentThread.CurrentUICulture.Name
-                                    + " -xml:" + m_xmlUpdatesLog
+                                    + " -xml:\"" + m_xmlUpdatesLog + "\""
                                     + " -family:teban" + " -appname:\"" + VideoTrimWpf.Properties.Resources.MVAppTitle + "\"";
 
                         Toolbox.Utils.MVLOG("Start appUpdater: " + appUpdaterPath + " arg: " + arg);
