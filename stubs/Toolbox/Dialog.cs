@@ -2,6 +2,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Interop;
 
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
@@ -29,6 +30,20 @@ namespace Toolbox
         {
             m_bHideClose = bHide;
             ApplyCloseButton();
+        }
+
+        // A panel that shows the message; the message boxes add their buttons to it.
+        protected static StackPanel CreateMessagePanel(string sMessage)
+        {
+            StackPanel panel = new StackPanel();
+            panel.Margin = new Thickness(12);
+            panel.MaxWidth = 420;
+
+            TextBlock txtMessage = new TextBlock();
+            txtMessage.Text = sMessage;
+            txtMessage.TextWrapping = TextWrapping.Wrap;
+            panel.Children.Add(txtMessage);
+            return panel;
         }
 
         private void Dialog_SourceInitialized(object sender, EventArgs e)

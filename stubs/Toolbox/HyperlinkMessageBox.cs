@@ -32,14 +32,7 @@ namespace Toolbox
                 WindowStartupLocation = WindowStartupLocation.CenterScreen;
             }
 
-            StackPanel panel = new StackPanel();
-            panel.Margin = new Thickness(12);
-            panel.MaxWidth = 420;
-
-            TextBlock txtMessage = new TextBlock();
-            txtMessage.Text = sMessage;
-            txtMessage.TextWrapping = TextWrapping.Wrap;
-            panel.Children.Add(txtMessage);
+            StackPanel panel = CreateMessagePanel(sMessage);
 
             if (!string.IsNullOrEmpty(sUrl))
             {

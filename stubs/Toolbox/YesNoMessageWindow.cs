@@ -13,14 +13,7 @@ namespace Toolbox
 
         public YesNoMessageWindow(string sMessage)
         {
-            StackPanel panel = new StackPanel();
-            panel.Margin = new Thickness(12);
-            panel.MaxWidth = 420;
-
-            TextBlock txtMessage = new TextBlock();
-            txtMessage.Text = sMessage;
-            txtMessage.TextWrapping = TextWrapping.Wrap;
-            panel.Children.Add(txtMessage);
+            StackPanel panel = CreateMessagePanel(sMessage);
 
             StackPanel buttons = new StackPanel();
             buttons.Orientation = Orientation.Horizontal;
