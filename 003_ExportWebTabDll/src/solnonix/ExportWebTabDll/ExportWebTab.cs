@@ -1,20 +1,22 @@
+using System;
 using System.Collections;
-using System.Diagnostics;
+using System.Configuration;
+using System.IO;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
+using Toolbox;
 
 namespace ExportWebTabDll
 {
     /// <summary>
-    /// The web export tab that the cutter's share window loads: the user picks the site, and the
-    /// clip is handed to it through the web browser (the site's upload page, and the clip shown in
-    /// Explorer to be dropped on it).
+    /// The web export tab that the cutter's share window loads: it uploads the clip to the web
+    /// service whose address is the setting ExportWebServiceUrl of the program that loads the tab.
     /// </summary>
     public class ExportWebTab : UserControl
     {
-        private RadioButton m_rbYouTube;
-        private RadioButton m_rbFacebook;
-        private RadioButton m_rbShwup;
+        private TextBox m_tbxAccount;
+        private TextBox m_tbxTitle;
         private ArrayList m_arFiles = new ArrayList();
         private string m_sProductName = "";
         private Window m_parentDialog;
@@ -23,12 +25,8 @@ namespace ExportWebTabDll
         {
             StackPanel panel = new StackPanel();
             panel.Margin = new Thickness(10);
-            TextBlock txtHeader = new TextBlock();
-            txtHeader.Text = "Share the clip on:";
-            panel.Children.Add(txtHeader);
-            m_rbYouTube = AddSite(panel, "YouTube");
-            m_rbFacebook = AddSite(panel, "Facebook");
-            m_rbShwup = AddSite(panel, "Shwup");
+            m_tbxAccount = AddField(panel, "Account (e-mail):");
+            m_tbxTitle = AddField(panel, "Title:");
             Content = panel;
         }
 
@@ -47,16 +45,27 @@ namespace ExportWebTabDll
             m_parentDialog = parentDialog;
         }
 
+        public void SetTotalTalmedorInfo(float fTotalDuration, int nCount, ArrayList arTitles)
+        {
+            if (arTitles.Count > 0)
+            {
+                m_tbxTitle.Text = (string)arTitles[0];
+            }
+        }
+
         public bool CheckBeforeStartSave()
         {
-            if (GetSiteUrl() != null)
+            if (m_tbxAccount.Text.Trim().Length == 0)
             {
-                return true;
+                ShowMessage("Please enter the e-mail of your account.");
+                return false;
             }
-            CustMessageBox msgBox = new CustMessageBox("Please choose where to share the clip.", m_sProductName);
-            msgBox.Owner = m_parentDialog;
-            msgBox.ShowDialog();
-            return false;
+            if (m_tbxTitle.Text.Trim().Length == 0)
+            {
+                ShowMessage("Please enter a title for the clip.");
+                return false;
+            }
+            return true;
         }
 
         public void ClearTalmedorList()
@@ -71,39 +80,69 @@ namespace ExportWebTabDll
 
         public void StartExporting()
         {
-            Process.Start(GetSiteUrl());
+            string sServiceUrl = ConfigurationManager.AppSettings["ExportWebServiceUrl"];
             foreach (string sFile in m_arFiles)
             {
-                Process.Start("explorer.exe", "/select,\"" + sFile + "\"");
+                try
+                {
+                    Upload(sServiceUrl, sFile);
+                }
+                catch (Exception e)
+                {
+                    Utils.MVLOG("ExportWebTab: upload of " + sFile + " failed: " + e.Message);
+                    HttpWebResponse response = e is WebException ? ((WebException)e).Response as HttpWebResponse : null;
+                    if (response != null && response.StatusCode == HttpStatusCode.PaymentRequired)
+                    {
+                        BuyMessageBox dlgBuy = new BuyMessageBox(m_sProductName);
+                        dlgBuy.Owner = m_parentDialog;
+                        dlgBuy.ShowDialog();
+                    }
+                    else
+                    {
+                        ShowMessage("The clip could not be uploaded: " + e.Message);
+                    }
+                    return;
+                }
             }
+            ShowMessage("\"" + m_tbxTitle.Text.Trim() + "\" was uploaded.");
         }
 
-        private RadioButton AddSite(StackPanel panel, string sName)
+        // Sends the file as the body of a POST to <service>/upload; a refusal throws a WebException
+        private void Upload(string sServiceUrl, string sFile)
         {
-            RadioButton rb = new RadioButton();
-            rb.Content = sName;
-            rb.GroupName = "Site";
-            rb.Margin = new Thickness(0, 6, 0, 0);
-            panel.Children.Add(rb);
-            return rb;
+            string sUrl = sServiceUrl.TrimEnd('/') + "/upload?account=" + Uri.EscapeDataString(m_tbxAccount.Text.Trim())
+                + "&title=" + Uri.EscapeDataString(m_tbxTitle.Text.Trim()) + "&name=" + Uri.EscapeDataString(Path.GetFileName(sFile));
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sUrl);
+            request.Method = "POST";
+            request.ContentType = "application/octet-stream";
+            request.AllowWriteStreamBuffering = false;
+            using (FileStream streamFile = File.OpenRead(sFile))
+            {
+                request.ContentLength = streamFile.Length;
+                using (Stream streamRequest = request.GetRequestStream())
+                {
+                    streamFile.CopyTo(streamRequest);
+                }
+            }
+            request.GetResponse().Close();
         }
 
-        // The upload page of the chosen site
-        private string GetSiteUrl()
+        private void ShowMessage(string sMessage)
         {
-            if (m_rbYouTube.IsChecked == true)
-            {
-                return "https://www.youtube.com/upload";
-            }
-            if (m_rbFacebook.IsChecked == true)
-            {
-                return "https://www.facebook.com/";
-            }
-            if (m_rbShwup.IsChecked == true)
-            {
-                return "http://cloud.vendor.example/";
-            }
-            return null;
+            CustMessageBox msgBox = new CustMessageBox(sMessage, m_sProductName);
+            msgBox.Owner = m_parentDialog;
+            msgBox.ShowDialog();
+        }
+
+        private TextBox AddField(StackPanel panel, string sLabel)
+        {
+            TextBlock txtLabel = new TextBlock();
+            txtLabel.Text = sLabel;
+            txtLabel.Margin = new Thickness(0, 6, 0, 2);
+            panel.Children.Add(txtLabel);
+            TextBox tbx = new TextBox();
+            panel.Children.Add(tbx);
+            return tbx;
         }
     }
 }
