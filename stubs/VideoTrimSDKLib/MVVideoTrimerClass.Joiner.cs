@@ -1,5 +1,5 @@
 // Stand-in for the maker's COM engine VideoTrimSDKLib: the joiner, which cuts segments out of
-// videos and joins them into one file without re-encoding (ffmpeg's concat demuxer, -c copy).
+// videos and joins them into one file without re-encoding (ffmpeg, -c copy).
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -91,8 +91,6 @@ namespace VideoTrimSDKLib
 
         private static void RunJoin(FfmpegJob job, JoinSegment[] aSegments, string sOutput)
         {
-            // the list of the concat demuxer: each source with its in and out point
-            StringBuilder sbList = new StringBuilder("ffconcat version 1.0\n");
             foreach (JoinSegment segment in aSegments)
             {
                 if (!File.Exists(segment.m_sPath))
@@ -100,15 +98,30 @@ namespace VideoTrimSDKLib
                     job.Finish(-2);
                     return;
                 }
-                sbList.Append("file '" + Path.GetFullPath(segment.m_sPath).Replace("'", "'\\''") + "'\n");
-                sbList.Append("inpoint " + FfmpegJob.Seconds(segment.m_dStart) + "\n");
-                sbList.Append("outpoint " + FfmpegJob.Seconds(segment.m_dEnd) + "\n");
+            }
+
+            // each segment cut into a temporary file whose times start at 0, then those files joined
+            // whole: in and out points of the concat demuxer overlap the segments at each seam
+            List<string> lstTempFiles = new List<string>();
+            StringBuilder sbList = new StringBuilder("ffconcat version 1.0\n");
+            bool bOk = true;
+            foreach (JoinSegment segment in aSegments)
+            {
+                string sSegmentFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + Path.GetExtension(sOutput));
+                lstTempFiles.Add(sSegmentFile);
+                bOk = bOk && job.RunToFile("-ss " + FfmpegJob.Seconds(segment.m_dStart) + " -to " + FfmpegJob.Seconds(segment.m_dEnd)
+                    + " -i " + FfmpegJob.Quote(segment.m_sPath) + " -c copy -avoid_negative_ts make_zero", sSegmentFile);
+                sbList.Append("file '" + sSegmentFile.Replace("'", "'\\''") + "'\n");
             }
             string sListFile = Path.GetTempFileName();
+            lstTempFiles.Add(sListFile);
             File.WriteAllText(sListFile, sbList.ToString());
 
-            bool bOk = job.RunToFile("-f concat -safe 0 -i " + FfmpegJob.Quote(sListFile) + " -c copy", sOutput);
-            File.Delete(sListFile);
+            bOk = bOk && job.RunToFile("-f concat -safe 0 -i " + FfmpegJob.Quote(sListFile) + " -c copy", sOutput);
+            foreach (string sTempFile in lstTempFiles)
+            {
+                File.Delete(sTempFile);
+            }
             job.Finish(bOk ? 100 : -1);
         }
     }

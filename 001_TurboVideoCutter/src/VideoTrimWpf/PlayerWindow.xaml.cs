@@ -69,6 +69,7 @@ namespace VideoTrimWpf
             this.sldrPreview.Visibility = System.Windows.Visibility.Collapsed;
             this.btnInPoint.Visibility = System.Windows.Visibility.Collapsed;
             this.btnOutPoint.Visibility = System.Windows.Visibility.Collapsed;
+            this.ctrlhostHXPreview.Visibility = System.Windows.Visibility.Collapsed;
 
             Loaded += PlayerWindow_Loaded;
 
@@ -881,7 +882,7 @@ namespace VideoTrimWpf
                         item.m_nUIStart = start < item.m_nUIStart ? start : item.m_nUIStart;
                         double temp = start + length;
                         item.m_nUIEnd = temp > item.m_nUIEnd ? temp : item.m_nUIEnd;
-                        item.m_nStartInSeconds = start * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
+                        item.m_nStartInSeconds = item.m_nUIStart * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
                         item.m_nEndInSeconds = item.m_nUIEnd * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
                         newStart = item.m_nUIStart;
                     }
