@@ -272,6 +272,8 @@ namespace Toolbox
                 dValue = Math.Min(Maximum, Math.Max(dValue, SelectionStart + m_dMinSelectionRange));
                 SelectionEnd = dValue;
             }
+            // the playhead stays within the selection
+            Value = Math.Max(SelectionStart, Math.Min(Value, SelectionEnd));
             RaiseEvent(new RoutedEventArgs(bStart ? StartThumbDragDeltaEvent : EndThumbDragDeltaEvent, this));
             UpdateDragToolTip(bStart);
         }

@@ -65,9 +65,23 @@ namespace Toolbox
             DragDrop.DoDragDrop(this, new DataObject(DRAG_FORMAT, dragItem), DragDropEffects.Move);
         }
 
-        protected override void OnDrop(DragEventArgs e)
+        // The list's own items are taken anywhere on a row, before a row's controls (a title
+        // TextBox) refuse them.
+        protected override void OnPreviewDragEnter(DragEventArgs e)
         {
-            base.OnDrop(e);
+            base.OnPreviewDragEnter(e);
+            TakeOwnDrag(e);
+        }
+
+        protected override void OnPreviewDragOver(DragEventArgs e)
+        {
+            base.OnPreviewDragOver(e);
+            TakeOwnDrag(e);
+        }
+
+        protected override void OnPreviewDrop(DragEventArgs e)
+        {
+            base.OnPreviewDrop(e);
             object item = e.Data.GetData(DRAG_FORMAT);
             if (item == null)
             {
@@ -91,6 +105,15 @@ namespace Toolbox
             list.Insert(nNewIndex, item);
             SelectedItem = item;
             RaiseEvent(new RoutedEventArgs(ItemsDropEvent, this));
+        }
+
+        private static void TakeOwnDrag(DragEventArgs e)
+        {
+            if (e.Data.GetDataPresent(DRAG_FORMAT))
+            {
+                e.Effects = DragDropEffects.Move;
+                e.Handled = true;
+            }
         }
     }
 

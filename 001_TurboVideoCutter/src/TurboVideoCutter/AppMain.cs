@@ -20,7 +20,7 @@ namespace VideoTrimWpf
             MainWindow mainWindow = new MainWindow();
             if (args.Length > 0)
             {
-                mainWindow._ExternalMediaFile = args[0];
+                mainWindow._ExternalMediaFile = System.IO.Path.GetFullPath(args[0]);
             }
             app.Run(mainWindow);
         }
