@@ -121,7 +121,8 @@ namespace VideoTrimSDKLib
             return (int)Math.Max(0, Math.Min(c_nTrialDays, c_nTrialDays - dDaysUsed));
         }
 
-        // The first start, recorded when it is first asked for; false when the record is not a date.
+        // The first start, recorded when it is first asked for; false when the record is not a date
+        // or lies in the future (a changed record or clock).
         private bool GetTrialStart(out DateTime start)
         {
             string sStart = ReadSetting("TrialStart");
@@ -136,7 +137,8 @@ namespace VideoTrimSDKLib
                 sStart = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture);
                 WriteSetting("TrialStart", sStart);
             }
-            return DateTime.TryParse(sStart, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out start);
+            return DateTime.TryParse(sStart, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out start)
+                && start <= DateTime.UtcNow;
         }
 
         private static string ReadSetting(string sName)
