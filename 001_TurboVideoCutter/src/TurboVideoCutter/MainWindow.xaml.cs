@@ -804,7 +804,7 @@ namespace VideoTrimWpf
         }
 
         //Call in for update immediately
-        public void DoCheckUpdatesCallinNow(bool bNotifyNoUpdates)
+        public async void DoCheckUpdatesCallinNow(bool bNotifyNoUpdates)
         {
             MVRTL.m_trimerEngine.InvokeCheckUpdatesCallin();
 
@@ -822,7 +822,7 @@ namespace VideoTrimWpf
             DateTime startTime = DateTime.Now;
             while (nResponseType == (uint)CALLIN_RESPONSE_TYPE.RESP_NOTREADY)
             {
-                System.Threading.Thread.Sleep(1000);
+                await System.Threading.Tasks.Task.Delay(1000);
 
                 //get call in engine buys state
                 MVRTL.m_trimerEngine.GetCallinServerResponse(ref nResponseType, ref sResptFile, ref bValidResp);
@@ -2732,6 +2732,10 @@ namespace VideoTrimWpf
             //popup warning dialog
             if (!CheckBeforeTrim())
             {
+                if (tvc_mode != TVC_MODE.TRIM)
+                {
+                    CloseWaitDialog1();
+                }
                 return;
             }
 
@@ -2743,10 +2747,7 @@ namespace VideoTrimWpf
             bool bRet = StartTrimVideo(POST_TRIM_TASK.TASK_ADD_CLIP);
             if (!bRet)
             {
-                if (tvc_mode == TVC_MODE.TRIM)
-                {
-                    CloseWaitDialog1();
-                }
+                CloseWaitDialog1();
             }
         }
 
@@ -3092,8 +3093,11 @@ namespace VideoTrimWpf
                         //Display Progress Control
                         DisplayProgressControl(VideoTrimWpf.Properties.Resources.TextFlipWait);
                     }
-                    catch (Exception)
+                    catch (Exception exc)
                     {
+                        Toolbox.Utils.MVLOG("Exception occurs while starting Flipping - : " + exc.Message);
+                        CloseWaitDialog1();
+                        return;
                     }
                 }
                 else
@@ -3110,8 +3114,11 @@ namespace VideoTrimWpf
                         //Display Progress Control
                         DisplayProgressControl(VideoTrimWpf.Properties.Resources.TextResizeWait);
                     }
-                    catch (Exception)
+                    catch (Exception exc)
                     {
+                        Toolbox.Utils.MVLOG("Exception occurs while starting Resizing - : " + exc.Message);
+                        CloseWaitDialog1();
+                        return;
                     }
                 }
 
@@ -3357,8 +3364,11 @@ namespace VideoTrimWpf
 
                     DisplayProgressControl(VideoTrimWpf.Properties.Resources.TextCropWait);
                 }
-                catch (Exception)
+                catch (Exception exc)
                 {
+                    Toolbox.Utils.MVLOG("Exception occurs while starting Cropping - : " + exc.Message);
+                    CloseWaitDialog1();
+                    return;
                 }
 
                 _timerCheckFRCProg.Start();

@@ -158,7 +158,7 @@ namespace VideoTrimWpf
         {
             for (int idx = 0; idx < _arIconsIndex.Count; idx++)
             {
-                string sThumbPath = "C:\\z-workspace\\VideoTrimWpf\\VideoTrimWpf\\thumb.jpg";
+                string sThumbPath = "pack://application:,,,/Images/thumb.jpg";
                 talmedorIcon icon = new talmedorIcon();
                 BitmapImage bitmap = new BitmapImage();
                 bitmap.BeginInit();
@@ -198,12 +198,18 @@ namespace VideoTrimWpf
             if (_arIconsIndex.Count <= 1)
                 return;
 
+            // load the remaining sampled icons first: the timer counts on their places
+            while (_timerAddIcons.IsEnabled)
+            {
+                _timerAddIcons_Tick(_timerAddIcons, EventArgs.Empty);
+            }
+
             int idx = icon.IconIndex;
             if (idx == 0)
             {
                 int nextIdx = (int)_arIconsIndex[idx + 1];
                 int nOffset = nextIdx - (int)_arIconsIndex[idx];
-                if (nOffset == 1)
+                if (nOffset == 2)
                 {
                     int i = (int)_arIconsIndex[idx] + 1;
                     InsertNewIconToList(idx + 1, _filePaths[i]);
@@ -228,7 +234,7 @@ namespace VideoTrimWpf
             {
                 int preIdx = (int)_arIconsIndex[idx - 1];
                 int nOffset = (int)_arIconsIndex[idx] - preIdx;
-                if (nOffset == 1)
+                if (nOffset == 2)
                 {
                     int i = (int)_arIconsIndex[idx] - 1;
                     InsertNewIconToList(idx, _filePaths[i]);
@@ -242,8 +248,8 @@ namespace VideoTrimWpf
 
                     for (int i = 0; i < nNewCount; i++)
                     {
-                        int j = (int)_arIconsIndex[idx] - i - 1;
-                        InsertNewIconToList(idx + i, _filePaths[j]);
+                        int j = (int)_arIconsIndex[idx] - 1;
+                        InsertNewIconToList(idx, _filePaths[j]);
                     }
                 }
             }
@@ -258,17 +264,18 @@ namespace VideoTrimWpf
 
                     for (int i = 0; i < nNewCount; i++)
                     {
-                        int j = (int)_arIconsIndex[idx] - i - 1;
-                        InsertNewIconToList(idx + i, _filePaths[j]);
+                        int j = (int)_arIconsIndex[idx] - 1;
+                        InsertNewIconToList(idx, _filePaths[j]);
                     }
                 }
+                idx = idx + nNewCount;
 
                 int nextIdx = (int)_arIconsIndex[idx + 1];
                 nOffset = nextIdx - (int)_arIconsIndex[idx];
-                if (nOffset == 1)
+                if (nOffset == 2)
                 {
                     int i = (int)_arIconsIndex[idx] + 1;
-                    InsertNewIconToList(idx + nNewCount + 1, _filePaths[i]);
+                    InsertNewIconToList(idx + 1, _filePaths[i]);
                 }
                 else if (nOffset > 1)
                 {
@@ -280,7 +287,7 @@ namespace VideoTrimWpf
                     for (int i = 0; i < nNewCount2; i++)
                     {
                         int j = (int)_arIconsIndex[idx] + i + 1;
-                        InsertNewIconToList(idx + nNewCount + 1 + i, _filePaths[j]);
+                        InsertNewIconToList(idx + 1 + i, _filePaths[j]);
                     }
                 }
             }
@@ -299,6 +306,11 @@ namespace VideoTrimWpf
             icon.Stretch = Stretch.Fill;
             icon.Margin = new System.Windows.Thickness(5);
             WrpPnlAddonList.Children.Insert(idxToInsert, icon);
+            _arIconsIndex.Insert(idxToInsert, Array.IndexOf(_filePaths, sPath));
+            for (int i = idxToInsert; i < WrpPnlAddonList.Children.Count; i++)
+            {
+                (WrpPnlAddonList.Children[i] as talmedorIcon).IconIndex = i;
+            }
         }
     }
 }
