@@ -148,6 +148,11 @@ namespace AppUpdater
                     case UPDATETASK_TIMER_STATE.GET_NEXT_TASK:
                         if (UpdateNextTask())
                         {
+                            if (0 == _nUpdatesTotal)
+                            {
+                                // no task was left: UpdateNextTask ended the updates
+                                return;
+                            }
                             // check for task progress
                             _timerUpdatesState = UPDATETASK_TIMER_STATE.GET_TASK_PROGRESS;
                         }
@@ -173,7 +178,6 @@ namespace AppUpdater
                         break;
                     case (uint)AppUpdaterDllLib.UPDATE_TASK_STATUS.UPDATE_TASK_STATUS_ABORTED:
                         UpdateProgressEnded();
-                        _timerUpdatesProg.Start();
                         return;
                     case (uint)AppUpdaterDllLib.UPDATE_TASK_STATUS.UPDATE_TASK_STATUS_NONE:
                     case (uint)AppUpdaterDllLib.UPDATE_TASK_STATUS.UPDATE_TASK_STATUS_RUNNING:
