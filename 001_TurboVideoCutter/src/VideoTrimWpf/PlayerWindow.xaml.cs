@@ -109,11 +109,11 @@ namespace VideoTrimWpf
                 }
                 else
                 {
-                    double nMargin = start + m_nTrimItemDefaultWidth;
-                    if(nMargin > 0)
+                    double length = start + m_nTrimItemDefaultWidth;
+                    if(length > 0)
                     {
                         start = 0;
-                        AddTrimItem(start, nMargin);    
+                        AddTrimItem(start, length);    
                     }
                 }
                 double posSecond = start * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
@@ -164,8 +164,8 @@ namespace VideoTrimWpf
 
         private void PART_RightThumb_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
-            double horizonalChange = e.HorizontalChange + this.RangeSliderContainer.ActualWidth;
-            MoveDragThumb(horizonalChange);
+            double posPixel = e.HorizontalChange + this.RangeSliderContainer.ActualWidth;
+            MoveDragThumb(posPixel);
         }
 
         private void PART_LeftThumb_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
@@ -173,9 +173,9 @@ namespace VideoTrimWpf
             MoveDragThumb(e.HorizontalChange);
         }
 
-        private void MoveDragThumb(double horizonalChange)
+        private void MoveDragThumb(double posPixel)
         {
-            if(horizonalChange < 0 || horizonalChange > this.RangeSliderContainer.ActualWidth)
+            if(posPixel < 0 || posPixel > this.RangeSliderContainer.ActualWidth)
             {
                 return;
             }
@@ -185,10 +185,10 @@ namespace VideoTrimWpf
 
             if (_arTrimItems.Count == 0)
             {
-                if (horizonalChange > m_nThumbDefaultWidth)
+                if (posPixel > m_nThumbDefaultWidth)
                 {
                     System.Windows.Controls.Primitives.RepeatButton btnPreTrim = new System.Windows.Controls.Primitives.RepeatButton();
-                    btnPreTrim.Width = horizonalChange - m_nThumbDefaultWidth;
+                    btnPreTrim.Width = posPixel - m_nThumbDefaultWidth;
                     nAccuWidth += btnPreTrim.Width;
                     RangeSliderContainer.Children.Add(btnPreTrim);
                 }
@@ -205,9 +205,9 @@ namespace VideoTrimWpf
                 double nMargin = RangeSliderContainer.ActualWidth - nAccuWidth;
                 if (nMargin > 0)
                 {
-                    System.Windows.Controls.Primitives.RepeatButton btnPreTrim = new System.Windows.Controls.Primitives.RepeatButton();
-                    btnPreTrim.Width = nMargin;
-                    RangeSliderContainer.Children.Add(btnPreTrim);
+                    System.Windows.Controls.Primitives.RepeatButton btnPostTrim = new System.Windows.Controls.Primitives.RepeatButton();
+                    btnPostTrim.Width = nMargin;
+                    RangeSliderContainer.Children.Add(btnPostTrim);
 
                 }
                 return;
@@ -218,22 +218,22 @@ namespace VideoTrimWpf
 
             while (idx < _arTrimItems.Count)
             {
-                if (horizonalChange > (_arTrimItems[idx] as TrimItem).m_nUIEnd)
+                if (posPixel > (_arTrimItems[idx] as TrimItem).m_nUIEnd)
                 {
                     idx++;
                     continue;
                 }
-                else if (horizonalChange == (_arTrimItems[idx] as TrimItem).m_nUIEnd)
+                else if (posPixel == (_arTrimItems[idx] as TrimItem).m_nUIEnd)
                 {
                     isInItem = true;
                     break;
                 }
-                else if (horizonalChange > (_arTrimItems[idx] as TrimItem).m_nUIStart)
+                else if (posPixel > (_arTrimItems[idx] as TrimItem).m_nUIStart)
                 {
                     isInItem = true;
                     break;
                 }
-                else if (horizonalChange == (_arTrimItems[idx] as TrimItem).m_nUIStart)
+                else if (posPixel == (_arTrimItems[idx] as TrimItem).m_nUIStart)
                 {
                     isInItem = true;
                     break;
@@ -262,10 +262,10 @@ namespace VideoTrimWpf
                         nAccuWidth += btnPreTrim.Width;
                         RangeSliderContainer.Children.Add(btnPreTrim);
 
-                        if (horizonalChange > (nAccuWidth + m_nThumbDefaultWidth))
+                        if (posPixel > (nAccuWidth + m_nThumbDefaultWidth))
                         {
                             System.Windows.Controls.Primitives.RepeatButton rpbtnTrim = new System.Windows.Controls.Primitives.RepeatButton();
-                            double rpbWidth = horizonalChange - nAccuWidth - m_nThumbDefaultWidth;
+                            double rpbWidth = posPixel - nAccuWidth - m_nThumbDefaultWidth;
                             if (rpbWidth < 0) rpbWidth = 0;
                             rpbtnTrim.Width = rpbWidth;
                             rpbtnTrim.Background = new SolidColorBrush(System.Windows.Media.Colors.Green);
@@ -278,25 +278,25 @@ namespace VideoTrimWpf
                         nAccuWidth += thumbNavigate.Width;
                         thumbNavigate.DragStarted += new System.Windows.Controls.Primitives.DragStartedEventHandler(thumbNavigate_DragStarted);
                         thumbNavigate.DragDelta += new System.Windows.Controls.Primitives.DragDeltaEventHandler(thumbNavigate_DragDelta);
-                        thumbNavigate.DragCompleted += new System.Windows.Controls.Primitives.DragCompletedEventHandler(thumbNavigate_DragCompleted); ;
+                        thumbNavigate.DragCompleted += new System.Windows.Controls.Primitives.DragCompletedEventHandler(thumbNavigate_DragCompleted);
                         _curNavigateThumbIdx = RangeSliderContainer.Children.Count;
                         RangeSliderContainer.Children.Add(thumbNavigate);
                         double rightWidth = item.m_nUIEnd - nAccuWidth;
                         if (rightWidth > 0)
                         {
-                            System.Windows.Controls.Primitives.RepeatButton rpbtn3 = new System.Windows.Controls.Primitives.RepeatButton();
-                            rpbtn3.Width = rightWidth;
-                            nAccuWidth += rpbtn3.Width;
-                            rpbtn3.Background = new SolidColorBrush(System.Windows.Media.Colors.Green);
-                            RangeSliderContainer.Children.Add(rpbtn3);
+                            System.Windows.Controls.Primitives.RepeatButton rpbtnTrimRight = new System.Windows.Controls.Primitives.RepeatButton();
+                            rpbtnTrimRight.Width = rightWidth;
+                            nAccuWidth += rpbtnTrimRight.Width;
+                            rpbtnTrimRight.Background = new SolidColorBrush(System.Windows.Media.Colors.Green);
+                            RangeSliderContainer.Children.Add(rpbtnTrimRight);
                         }
                     }
                     else
                     {
-                        if (horizonalChange > (nAccuWidth + m_nThumbDefaultWidth))
+                        if (posPixel > (nAccuWidth + m_nThumbDefaultWidth))
                         {
                             System.Windows.Controls.Primitives.RepeatButton rpbtnTrim = new System.Windows.Controls.Primitives.RepeatButton();
-                            double rpbWidth = horizonalChange - nAccuWidth;
+                            double rpbWidth = posPixel - nAccuWidth;
                             if (rpbWidth < 0)
                                 rpbWidth = 0;
                             rpbtnTrim.Width = rpbWidth;
@@ -349,10 +349,10 @@ namespace VideoTrimWpf
 
             if (idx == _arTrimItems.Count)
             {
-                if (horizonalChange > (nAccuWidth + m_nThumbDefaultWidth))
+                if (posPixel > (nAccuWidth + m_nThumbDefaultWidth))
                 {
                     System.Windows.Controls.Primitives.RepeatButton rpbtnTrim = new System.Windows.Controls.Primitives.RepeatButton();
-                    double rpbWidth = horizonalChange - nAccuWidth - m_nThumbDefaultWidth;
+                    double rpbWidth = posPixel - nAccuWidth - m_nThumbDefaultWidth;
 
                     if (rpbWidth < 0) rpbWidth = 0;
                     rpbtnTrim.Width = rpbWidth;
@@ -369,20 +369,20 @@ namespace VideoTrimWpf
                 RangeSliderContainer.Children.Add(thumbNavigate);
                 if (this.RangeSliderContainer.ActualWidth > nAccuWidth)
                 {
-                    System.Windows.Controls.Primitives.RepeatButton rpbtn3 = new System.Windows.Controls.Primitives.RepeatButton();
-                    rpbtn3.Width = this.RangeSliderContainer.ActualWidth - nAccuWidth;
-                    RangeSliderContainer.Children.Add(rpbtn3);
+                    System.Windows.Controls.Primitives.RepeatButton btnPostTrim = new System.Windows.Controls.Primitives.RepeatButton();
+                    btnPostTrim.Width = this.RangeSliderContainer.ActualWidth - nAccuWidth;
+                    RangeSliderContainer.Children.Add(btnPostTrim);
                 }
                 return;
             }
             else
             {
-                double btnPreWidth = this.RangeSliderContainer.ActualWidth - nAccuWidth;//5, thumb - width
-                if (btnPreWidth > 0)
+                double postWidth = this.RangeSliderContainer.ActualWidth - nAccuWidth;//5, thumb - width
+                if (postWidth > 0)
                 {
-                    System.Windows.Controls.Primitives.RepeatButton btnPreTrim = new System.Windows.Controls.Primitives.RepeatButton();
-                    btnPreTrim.Width = btnPreWidth;
-                    RangeSliderContainer.Children.Add(btnPreTrim);
+                    System.Windows.Controls.Primitives.RepeatButton btnPostTrim = new System.Windows.Controls.Primitives.RepeatButton();
+                    btnPostTrim.Width = postWidth;
+                    RangeSliderContainer.Children.Add(btnPostTrim);
                 }
             }
         }
@@ -416,10 +416,10 @@ namespace VideoTrimWpf
                         }
                         else if (_curNavigateThumbIdx >= 0 && _curNavigateThumbIdx < RangeSliderContainer.Children.Count)
                         {
-                            System.Windows.Controls.Primitives.Thumb preThumb = RangeSliderContainer.Children[_curNavigateThumbIdx] as System.Windows.Controls.Primitives.Thumb;
-                            if (preThumb != null)
+                            System.Windows.Controls.Primitives.Thumb thumbNavigate = RangeSliderContainer.Children[_curNavigateThumbIdx] as System.Windows.Controls.Primitives.Thumb;
+                            if (thumbNavigate != null)
                             {
-                                System.Windows.Media.GeneralTransform transform = preThumb.TransformToVisual(RangeSliderContainer);
+                                System.Windows.Media.GeneralTransform transform = thumbNavigate.TransformToVisual(RangeSliderContainer);
                                 System.Windows.Point offset = transform.Transform(new System.Windows.Point(0, 0));
                                 MoveDragThumb(offset.X);
                             }
@@ -449,10 +449,10 @@ namespace VideoTrimWpf
                         }
                         else if (_curNavigateThumbIdx >= 0 && _curNavigateThumbIdx < RangeSliderContainer.Children.Count)
                         {
-                            System.Windows.Controls.Primitives.Thumb preThumb = RangeSliderContainer.Children[_curNavigateThumbIdx] as System.Windows.Controls.Primitives.Thumb;
-                            if (preThumb != null)
+                            System.Windows.Controls.Primitives.Thumb thumbNavigate = RangeSliderContainer.Children[_curNavigateThumbIdx] as System.Windows.Controls.Primitives.Thumb;
+                            if (thumbNavigate != null)
                             {
-                                System.Windows.Media.GeneralTransform transform = preThumb.TransformToVisual(RangeSliderContainer);
+                                System.Windows.Media.GeneralTransform transform = thumbNavigate.TransformToVisual(RangeSliderContainer);
                                 System.Windows.Point offset = transform.Transform(new System.Windows.Point(0, 0));
                                 MoveDragThumb(offset.X);
                             }
@@ -466,10 +466,10 @@ namespace VideoTrimWpf
         {
             m_bIsThumbDragging = false;
 
-            System.Windows.Controls.Primitives.Thumb preThumb = RangeSliderContainer.Children[_curNavigateThumbIdx] as System.Windows.Controls.Primitives.Thumb;
-            if (preThumb != null)
+            System.Windows.Controls.Primitives.Thumb thumbNavigate = RangeSliderContainer.Children[_curNavigateThumbIdx] as System.Windows.Controls.Primitives.Thumb;
+            if (thumbNavigate != null)
             {
-                System.Windows.Media.GeneralTransform transform = preThumb.TransformToVisual(RangeSliderContainer);
+                System.Windows.Media.GeneralTransform transform = thumbNavigate.TransformToVisual(RangeSliderContainer);
                 System.Windows.Point offset = transform.Transform(new System.Windows.Point(0, 0));
                 double posSecond = offset.X * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
                 redangVideo.Position = TimeSpan.FromSeconds(posSecond);
@@ -488,13 +488,13 @@ namespace VideoTrimWpf
                 TrimItem item = new TrimItem();
                 item.m_nUIStart = start;
 
-                double nMargin = start + length;
-                if (nMargin > this.RangeSliderContainer.ActualWidth)
+                double end = start + length;
+                if (end > this.RangeSliderContainer.ActualWidth)
                 {
-                    nMargin = this.RangeSliderContainer.ActualWidth;
+                    end = this.RangeSliderContainer.ActualWidth;
                 }
 
-                item.m_nUIEnd = nMargin;
+                item.m_nUIEnd = end;
 
                 TrimInfo info = _arTrimFilesInfo[m_nCurVideoIndex] as TrimInfo;
                 if (info != null)
@@ -503,7 +503,7 @@ namespace VideoTrimWpf
                 }
 
                 item.m_nStartInSeconds = start * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
-                item.m_nEndInSeconds = nMargin * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
+                item.m_nEndInSeconds = end * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
 
                 if (!AddTrimItem(item))
                 {
@@ -876,12 +876,12 @@ namespace VideoTrimWpf
                 }
                 else
                 {
-                    MessageBoxResult outPutResult = System.Windows.MessageBox.Show("Trim in or out point overlaps with existing trim point, do you want to extend existing trim point?", "talmedor Trimmer", MessageBoxButton.YesNo);
-                    if (outPutResult == MessageBoxResult.Yes)
+                    MessageBoxResult result = System.Windows.MessageBox.Show("Trim in or out point overlaps with existing trim point, do you want to extend existing trim point?", "talmedor Trimmer", MessageBoxButton.YesNo);
+                    if (result == MessageBoxResult.Yes)
                     {
                         item.m_nUIStart = start < item.m_nUIStart ? start : item.m_nUIStart;
-                        double temp = start + length;
-                        item.m_nUIEnd = temp > item.m_nUIEnd ? temp : item.m_nUIEnd;
+                        double end = start + length;
+                        item.m_nUIEnd = end > item.m_nUIEnd ? end : item.m_nUIEnd;
                         item.m_nStartInSeconds = item.m_nUIStart * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
                         item.m_nEndInSeconds = item.m_nUIEnd * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
                         newStart = item.m_nUIStart;
@@ -1086,8 +1086,8 @@ namespace VideoTrimWpf
                 int displayIdx = GetDisplayIdx(_idx);  
                 _arIndexDisplayed.Add(displayIdx);
                 int iconIdx = System.Convert.ToInt32(_arIconsIndex[displayIdx]);
-                string sThumbn = _filePaths[iconIdx];
-                InsertImageForMVAddOnIconItem(sThumbn, IMAGE_WIDTH, IMAGE_HEIGHT, displayIdx);
+                string sThumbPath = _filePaths[iconIdx];
+                InsertImageForMVAddOnIconItem(sThumbPath, IMAGE_WIDTH, IMAGE_HEIGHT, displayIdx);
                 _idx++;
             }
         }
@@ -1137,9 +1137,9 @@ namespace VideoTrimWpf
                     distance = Convert.ToInt32(Math.Pow(2, exp));
                 }
 
-                int distance2 = Convert.ToInt32(Math.Pow(2, (exp - 1)));
-                int paramater = (idx - distance2) * 2 - 1;
-                displayIdx = paramater * _arIconsIndex.Count / distance;
+                int halfDistance = Convert.ToInt32(Math.Pow(2, (exp - 1)));
+                int numerator = (idx - halfDistance) * 2 - 1;
+                displayIdx = numerator * _arIconsIndex.Count / distance;
 
                 while (IsIconDisplayed(displayIdx))
                 {
@@ -1209,18 +1209,18 @@ namespace VideoTrimWpf
             for (int i = 0; i < _arIconsIndex.Count; i++)
             {
                 string file = "C:\\z-workspace\\VideoTrimWpf\\VideoTrimWpf\\thumb.jpg";
-                talmedorIcon iconSrc = new talmedorIcon();
-                BitmapImage icon = new BitmapImage();
-                icon.BeginInit();
-                icon.UriSource = new System.Uri(file);
-                iconSrc.Source = icon;
-                icon.EndInit();
+                talmedorIcon icon = new talmedorIcon();
+                BitmapImage iconSrc = new BitmapImage();
+                iconSrc.BeginInit();
+                iconSrc.UriSource = new System.Uri(file);
+                icon.Source = iconSrc;
+                iconSrc.EndInit();
 
-                iconSrc.Height = IMAGE_HEIGHT;
-                iconSrc.Width = IMAGE_WIDTH;
-                iconSrc.Stretch = System.Windows.Media.Stretch.Fill;
-                iconSrc.Margin = new Thickness(5);
-                WrpPnlAddonList.Children.Add(iconSrc);
+                icon.Height = IMAGE_HEIGHT;
+                icon.Width = IMAGE_WIDTH;
+                icon.Stretch = System.Windows.Media.Stretch.Fill;
+                icon.Margin = new Thickness(5);
+                WrpPnlAddonList.Children.Add(icon);
             }
         }
 
@@ -1274,8 +1274,8 @@ namespace VideoTrimWpf
             else if (idx == _arIconsIndex.Count - 1)
             {
                 //last item. add before
-                int lastIdx = Convert.ToInt32(_arIconsIndex[idx - 1]);
-                int nStartDis = Convert.ToInt32(_arIconsIndex[idx]) - lastIdx;
+                int beforeIdx = Convert.ToInt32(_arIconsIndex[idx - 1]);
+                int nStartDis = Convert.ToInt32(_arIconsIndex[idx]) - beforeIdx;
                 if (nStartDis == 1)
                 {
                     //only one empty space between last two items, add the unshown one
@@ -1361,13 +1361,7 @@ namespace VideoTrimWpf
 
         private void ctrlhostHXPreview_Paint(object sender, RoutedEventArgs e)
         {
-            int i = 0;
-            if (i == 0)
-            {
-                ctrlhostHXPreview.PaintBlackScreen(this);    
-                return;
-            }
-
+            ctrlhostHXPreview.PaintBlackScreen(this);
         }
 
         private void sldrPreview_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -1545,17 +1539,17 @@ namespace VideoTrimWpf
                 {
                     for (int j = 0; j < fileInfo._arTrimItems.Count; j++)
                     {
-                        TrimItem trimInfo = fileInfo._arTrimItems[j] as TrimItem;
-                        if (trimInfo != null)
+                        TrimItem trimItem = fileInfo._arTrimItems[j] as TrimItem;
+                        if (trimItem != null)
                         {
-                            if (trimInfo.m_nEndInSeconds <= trimInfo.m_nStartInSeconds)
+                            if (trimItem.m_nEndInSeconds <= trimItem.m_nStartInSeconds)
                             {
-                                HyperlinkMessageBox msgBox = new HyperlinkMessageBox("Invalid end and start point for video " + trimInfo.m_sFilePath);
+                                HyperlinkMessageBox msgBox = new HyperlinkMessageBox("Invalid end and start point for video " + trimItem.m_sFilePath);
                                 msgBox.ShowDialog();
                             }
                             else
                             {
-                                MVRTL.m_trimerEngine.AddVideoSource(trimInfo.m_sFilePath, (ulong)(trimInfo.m_nStartInSeconds * 10000000), (ulong)(trimInfo.m_nEndInSeconds * 10000000));
+                                MVRTL.m_trimerEngine.AddVideoSource(trimItem.m_sFilePath, (ulong)(trimItem.m_nStartInSeconds * 10000000), (ulong)(trimItem.m_nEndInSeconds * 10000000));
                             }
                         }
                     }
@@ -1618,9 +1612,9 @@ namespace VideoTrimWpf
             msgBox.ShowDialog();
         }
 
-        private bool GetOutputFilePath(string sInitDirectory, out string sOutDirectory)
+        private bool GetOutputFilePath(string sInitDirectory, out string sOutputPath)
         {
-            sOutDirectory = "";
+            sOutputPath = "";
             System.Windows.Forms.SaveFileDialog dlg = new System.Windows.Forms.SaveFileDialog();
             dlg.Filter = "Video File|*.mp4";
             dlg.FilterIndex = 1;
@@ -1630,7 +1624,7 @@ namespace VideoTrimWpf
             System.Windows.Forms.DialogResult result = dlg.ShowDialog();
             if (System.Windows.Forms.DialogResult.OK == result)
             {
-                sOutDirectory = dlg.FileName;
+                sOutputPath = dlg.FileName;
                 return true;
             }
             return false;
@@ -1659,12 +1653,12 @@ namespace VideoTrimWpf
         {
             for (int i = 0; i < _arTrimItems.Count; i++)
             {
-                TrimItem info = _arTrimItems[i] as TrimItem;
-                if (info != null)
+                TrimItem item = _arTrimItems[i] as TrimItem;
+                if (item != null)
                 {
-                    if (info.m_nEndInSeconds <= info.m_nStartInSeconds)
+                    if (item.m_nEndInSeconds <= item.m_nStartInSeconds)
                     {
-                        HyperlinkMessageBox msgBox = new HyperlinkMessageBox("Invalid end and start point for video " + info.m_sFilePath);
+                        HyperlinkMessageBox msgBox = new HyperlinkMessageBox("Invalid end and start point for video " + item.m_sFilePath);
                         msgBox.ShowDialog();
                         return false;
                     }
