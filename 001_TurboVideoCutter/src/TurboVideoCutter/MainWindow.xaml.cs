@@ -1300,7 +1300,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        redangVideo.Position = new TimeSpan((long)(dPos * 10000000));
+                        mediaElementVideo.Position = new TimeSpan((long)(dPos * 10000000));
                     }
                 }
                 sldrPreview.Value = sldrPreview.SelectionStart;
@@ -1331,11 +1331,11 @@ namespace VideoTrimWpf
                     }
                     else if (dPos >= _curVideoSource.TsTotalSourceSeconds)
                     {
-                        redangVideo.Stop();
+                        mediaElementVideo.Stop();
                     }
                     else
                     {
-                        redangVideo.Position = new TimeSpan((long)(dPos * 10000000));
+                        mediaElementVideo.Position = new TimeSpan((long)(dPos * 10000000));
                     }
                 }
                 sldrPreview.Value = sldrPreview.SelectionEnd;
@@ -1364,7 +1364,7 @@ namespace VideoTrimWpf
                 }
                 else
                 {
-                    redangVideo.Stop();
+                    mediaElementVideo.Stop();
                 }
             }
             sldrPreview.Value = 0;
@@ -1401,7 +1401,7 @@ namespace VideoTrimWpf
                 }
                 else
                 {
-                    dSecPlayed = redangVideo.Position.TotalSeconds;
+                    dSecPlayed = mediaElementVideo.Position.TotalSeconds;
                     if (dSecPlayed == 0 && sldrPreview.Value == 1)
                     {
                         // bad hack 
@@ -1500,7 +1500,7 @@ namespace VideoTrimWpf
                 }
                 else
                 {
-                    double fPosInSecCur = redangVideo.Position.TotalMilliseconds / 1000 - 0.5;
+                    double fPosInSecCur = mediaElementVideo.Position.TotalMilliseconds / 1000 - 0.5;
                     int nPosInSecPrev = (int)fPosInSecCur;
                     if (fPosInSecCur % 1 == 0)
                     {
@@ -1511,13 +1511,13 @@ namespace VideoTrimWpf
                     {
                         if (nPosInSecPrev > fPosInSecEnd)
                         {
-                            redangVideo.Position = new TimeSpan((long)fPosInSecEnd * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)fPosInSecEnd * 10000000);
                             sldrPreview.Value = sldrPreview.SelectionEnd;
                             ShowPlayTime(true, fPosInSecEnd);
                         }
                         else
                         {
-                            redangVideo.Position = new TimeSpan((long)nPosInSecPrev * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)nPosInSecPrev * 10000000);
                             sldrPreview.Value = nPosInSecPrev / _curVideoSource.TsTotalSourceSeconds;
                             ShowPlayTime(true, nPosInSecPrev);
                         }
@@ -1587,7 +1587,7 @@ namespace VideoTrimWpf
                 }
                 else
                 {
-                    double fPosInSecCur = redangVideo.Position.TotalMilliseconds / 1000 + 0.5;
+                    double fPosInSecCur = mediaElementVideo.Position.TotalMilliseconds / 1000 + 0.5;
                     int nPosInSecNext = (int)fPosInSecCur;
                     if (fPosInSecCur % 1 != 0)
                     {
@@ -1598,13 +1598,13 @@ namespace VideoTrimWpf
                     {
                         if (nPosInSecNext > fPosInSecEnd)
                         {
-                            redangVideo.Position = new TimeSpan((long)fPosInSecEnd * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)fPosInSecEnd * 10000000);
                             sldrPreview.Value = sldrPreview.SelectionEnd;
                             ShowPlayTime(true, fPosInSecEnd);
                         }
                         else
                         {
-                            redangVideo.Position = new TimeSpan((long)nPosInSecNext * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)nPosInSecNext * 10000000);
                             sldrPreview.Value = nPosInSecNext / _curVideoSource.TsTotalSourceSeconds;
                             ShowPlayTime(true, nPosInSecNext);
                         }
@@ -1667,7 +1667,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        redangVideo.Pause();
+                        mediaElementVideo.Pause();
                     }
                 }
                 _timerPlayer.Stop();
@@ -1704,7 +1704,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        redangVideo.Play();
+                        mediaElementVideo.Play();
                     }
                 }
                 _timerPlayer.Start();
@@ -1740,7 +1740,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        redangVideo.Pause();
+                        mediaElementVideo.Pause();
                     }
                 }
                 _timerPlayer.Stop();
@@ -2166,15 +2166,15 @@ namespace VideoTrimWpf
                 else
                 {
                     //cuda is not used.. 
-                    redangVideo.ScrubbingEnabled = true;
-                    redangVideo.Visibility = Visibility.Visible;
+                    mediaElementVideo.ScrubbingEnabled = true;
+                    mediaElementVideo.Visibility = Visibility.Visible;
                     if (_curVideoSource != null)
                     {
-                        redangVideo.Source = new Uri(_curVideoSource.VideoFilePath);
+                        mediaElementVideo.Source = new Uri(_curVideoSource.VideoFilePath);
                     }
 
-                    redangVideo.Play();
-                    redangVideo.Pause();
+                    mediaElementVideo.Play();
+                    mediaElementVideo.Pause();
                     Mouse.OverrideCursor = null;
 
                 
@@ -2279,20 +2279,20 @@ namespace VideoTrimWpf
             }
         }
 
-        private void redangVideo_MediaOpened(object sender, RoutedEventArgs e)
+        private void mediaElementVideo_MediaOpened(object sender, RoutedEventArgs e)
         {
             System.TimeSpan tst;
-            if (redangVideo.NaturalDuration.HasTimeSpan)
+            if (mediaElementVideo.NaturalDuration.HasTimeSpan)
             {
-                tst = redangVideo.NaturalDuration.TimeSpan;
+                tst = mediaElementVideo.NaturalDuration.TimeSpan;
                 InitPlayerSliderBar(tst.TotalSeconds);
 
                 //assume outpoint is total duration
                 _curVideoSource.OutPointSeconds = tst.TotalSeconds;
 
                 //make crop window size right
-                vid_width = redangVideo.NaturalVideoWidth;
-                vid_height = redangVideo.NaturalVideoHeight;
+                vid_width = mediaElementVideo.NaturalVideoWidth;
+                vid_height = mediaElementVideo.NaturalVideoHeight;
                 ControlHostResize(true);
 
                 InitPlayerSliderBar(tst.TotalSeconds);
@@ -2307,7 +2307,7 @@ namespace VideoTrimWpf
             }
         }
 
-        private void redangVideo_MediaFailed(object sender, ExceptionRoutedEventArgs e)
+        private void mediaElementVideo_MediaFailed(object sender, ExceptionRoutedEventArgs e)
         {
             HyperlinkMessageBox msgBox = new HyperlinkMessageBox("Failed to load media, please select another media.");
             msgBox.ShowDialog();
@@ -2376,7 +2376,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        redangVideo.Pause();
+                        mediaElementVideo.Pause();
                     }
                 }
                 _timerPlayer.Stop();
@@ -2633,12 +2633,12 @@ namespace VideoTrimWpf
                     }
                     else if (dSeekPos >= _curVideoSource.TsTotalSourceSeconds )
                     {
-                        redangVideo.Stop();
+                        mediaElementVideo.Stop();
                         ShowPlayTime(true, dSeekPos);
                     }
                     else
                     {
-                        redangVideo.Position = new TimeSpan((long)(dSeekPos * 10000000));
+                        mediaElementVideo.Position = new TimeSpan((long)(dSeekPos * 10000000));
                         ShowPlayTime(true, dSeekPos);
                     }
                 }
@@ -2892,7 +2892,7 @@ namespace VideoTrimWpf
                 {
                     return;
                 }
-                redangVideo.Volume = dblVl;
+                mediaElementVideo.Volume = dblVl;
             }
         }
         internal void UnmuteAudio()
@@ -4835,7 +4835,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        System.TimeSpan tst = redangVideo.NaturalDuration.TimeSpan;
+                        System.TimeSpan tst = mediaElementVideo.NaturalDuration.TimeSpan;
                         InitPlayerSliderBar(tst.TotalSeconds);
                     }
                     SeekToSelectionStart();
@@ -4867,8 +4867,8 @@ namespace VideoTrimWpf
                         }
                         else
                         {
-                            redangVideo.Play();
-                            redangVideo.Pause();
+                            mediaElementVideo.Play();
+                            mediaElementVideo.Pause();
                         }
                     }
                     _timerPlayer.Stop();

@@ -117,10 +117,10 @@ namespace VideoTrimWpf
                     }
                 }
                 double posSecond = start * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
-                redangVideo.Play();
-                redangVideo.Position = TimeSpan.FromSeconds(posSecond);
-                redangVideo.Play();
-                redangVideo.Pause();
+                mediaElementVideo.Play();
+                mediaElementVideo.Position = TimeSpan.FromSeconds(posSecond);
+                mediaElementVideo.Play();
+                mediaElementVideo.Pause();
             }
         }
 
@@ -133,10 +133,10 @@ namespace VideoTrimWpf
             {
                 AddTrimItem(hChange, m_nTrimItemDefaultWidth);
                 double posSecond = hChange * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
-                redangVideo.Play();
-                redangVideo.Position = TimeSpan.FromSeconds(posSecond);
-                redangVideo.Play();
-                redangVideo.Pause();                
+                mediaElementVideo.Play();
+                mediaElementVideo.Position = TimeSpan.FromSeconds(posSecond);
+                mediaElementVideo.Play();
+                mediaElementVideo.Pause();                
             }
         }
 
@@ -145,7 +145,7 @@ namespace VideoTrimWpf
             m_bIsThumbDragging = true;
             if (_arTrimFilesInfo.Count > 0)
             {
-                redangVideo.Stop();
+                mediaElementVideo.Stop();
                 btnHXPlay.Content = "Play";
                 _timerPlayer.Stop();
             }
@@ -156,7 +156,7 @@ namespace VideoTrimWpf
             m_bIsThumbDragging = true;
             if (_arTrimFilesInfo.Count > 0)
             {
-                redangVideo.Stop();
+                mediaElementVideo.Stop();
                 btnHXPlay.Content = "Play";
                 _timerPlayer.Stop();
             }
@@ -472,7 +472,7 @@ namespace VideoTrimWpf
                 System.Windows.Media.GeneralTransform transform = thumbNavigate.TransformToVisual(RangeSliderContainer);
                 System.Windows.Point offset = transform.Transform(new System.Windows.Point(0, 0));
                 double posSecond = offset.X * _curVideoTotalSeconds / this.RangeSliderContainer.ActualWidth;
-                redangVideo.Position = TimeSpan.FromSeconds(posSecond);
+                mediaElementVideo.Position = TimeSpan.FromSeconds(posSecond);
             }
         }
 
@@ -614,7 +614,7 @@ namespace VideoTrimWpf
             m_bIsThumbDragging = true;
             if (_arTrimFilesInfo.Count > 0)
             {
-                redangVideo.Stop();
+                mediaElementVideo.Stop();
                 btnHXPlay.Content = "Play";
                 _timerPlayer.Stop();
             }
@@ -625,7 +625,7 @@ namespace VideoTrimWpf
             m_bIsThumbDragging = true;
             if (_arTrimFilesInfo.Count > 0)
             {
-                redangVideo.Stop();
+                mediaElementVideo.Stop();
                 btnHXPlay.Content = "Play";
                 _timerPlayer.Stop();
             }
@@ -974,11 +974,11 @@ namespace VideoTrimWpf
                 if (item != null)
                 {
                     posSecond = item.m_nEndInSeconds;
-                    redangVideo.Play();
-                    redangVideo.Position = TimeSpan.FromSeconds(posSecond);
-                    redangVideo.Play();
+                    mediaElementVideo.Play();
+                    mediaElementVideo.Position = TimeSpan.FromSeconds(posSecond);
+                    mediaElementVideo.Play();
 
-                    redangVideo.Pause();
+                    mediaElementVideo.Pause();
                 }
             }
         }
@@ -993,10 +993,10 @@ namespace VideoTrimWpf
                 if (item != null)
                 {
                     posSecond = item.m_nStartInSeconds;
-                    redangVideo.Play();
-                    redangVideo.Position = TimeSpan.FromSeconds(posSecond);
-                    redangVideo.Play();
-                    redangVideo.Pause();
+                    mediaElementVideo.Play();
+                    mediaElementVideo.Position = TimeSpan.FromSeconds(posSecond);
+                    mediaElementVideo.Play();
+                    mediaElementVideo.Pause();
                 }
             }
         }
@@ -1004,7 +1004,7 @@ namespace VideoTrimWpf
         private void Thumb_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
         {
             _isSeekbarDragging = false;
-            redangVideo.Position = TimeSpan.FromSeconds(sldrPreview.Value);
+            mediaElementVideo.Position = TimeSpan.FromSeconds(sldrPreview.Value);
         }
 
         private void Thumb_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
@@ -1019,25 +1019,25 @@ namespace VideoTrimWpf
 
         void LoadVideoPlayer()
         {
-            this.redangVideo.ScrubbingEnabled = true;
-            redangVideo.MediaOpened += new RoutedEventHandler(redangVideo_MediaOpened);
-            this.redangVideo.Visibility = System.Windows.Visibility.Visible;
+            this.mediaElementVideo.ScrubbingEnabled = true;
+            mediaElementVideo.MediaOpened += new RoutedEventHandler(mediaElementVideo_MediaOpened);
+            this.mediaElementVideo.Visibility = System.Windows.Visibility.Visible;
             TrimInfo info = _arTrimFilesInfo[m_nCurVideoIndex] as TrimInfo;
             if (info != null)
             {
                 Uri uri = new Uri(info.sFilePath);
-                this.redangVideo.Source = uri;
+                this.mediaElementVideo.Source = uri;
             }
-            this.redangVideo.Play();
-            this.redangVideo.Pause();
+            this.mediaElementVideo.Play();
+            this.mediaElementVideo.Pause();
         }
         double _curVideoTotalSeconds;
-        void redangVideo_MediaOpened(object sender, RoutedEventArgs e)
+        void mediaElementVideo_MediaOpened(object sender, RoutedEventArgs e)
         {
             System.TimeSpan videoDuration = new System.TimeSpan();
-            if (redangVideo.NaturalDuration.HasTimeSpan)
+            if (mediaElementVideo.NaturalDuration.HasTimeSpan)
             {
-                videoDuration = redangVideo.NaturalDuration.TimeSpan;
+                videoDuration = mediaElementVideo.NaturalDuration.TimeSpan;
                 _curVideoTotalSeconds = videoDuration.TotalSeconds;
                 m_nTrimItemDefaultWidth = this.RangeSliderContainer.ActualWidth * TRIM_ITEM_SECONDS / _curVideoTotalSeconds;
 
@@ -1449,7 +1449,7 @@ namespace VideoTrimWpf
             TrimInfo info = _arTrimFilesInfo[m_nCurVideoIndex] as TrimInfo;
             if (info != null)
             {
-                info.m_uStart = (ulong)(10000000 * this.redangVideo.Position.TotalSeconds);
+                info.m_uStart = (ulong)(10000000 * this.mediaElementVideo.Position.TotalSeconds);
             }
         }
 
@@ -1465,13 +1465,13 @@ namespace VideoTrimWpf
                 if (btnHXPlay.Content.ToString() == "Play")
                 {
                     btnHXPlay.Content = "Pause";
-                    this.redangVideo.Play();
+                    this.mediaElementVideo.Play();
                     _timerPlayer.Start();
                 }
                 else
                 {
                     btnHXPlay.Content = "Play";
-                    this.redangVideo.Pause();
+                    this.mediaElementVideo.Pause();
                     _timerPlayer.Stop();
                 }
             }
@@ -1481,7 +1481,7 @@ namespace VideoTrimWpf
         {
             if (_arTrimFilesInfo.Count > 0)
             {
-                redangVideo.Stop();
+                mediaElementVideo.Stop();
                 btnHXPlay.Content = "Play";
                 _timerPlayer.Stop();
             }
@@ -1492,7 +1492,7 @@ namespace VideoTrimWpf
             TrimInfo info = _arTrimFilesInfo[m_nCurVideoIndex] as TrimInfo;
             if (info != null)
             {
-                info.m_uEnd = (ulong)(10000000 * this.redangVideo.Position.TotalSeconds);
+                info.m_uEnd = (ulong)(10000000 * this.mediaElementVideo.Position.TotalSeconds);
             }
         }
 
@@ -1673,12 +1673,12 @@ namespace VideoTrimWpf
         {
             if (!_isSeekbarDragging)
             {
-                sldrPreview.Value = redangVideo.Position.TotalSeconds;
+                sldrPreview.Value = mediaElementVideo.Position.TotalSeconds;
             }
             if (m_bIsThumbDragging == false)
             {
                 double pixelWidth = 0.0;
-                pixelWidth = (this.RangeSliderContainer.ActualWidth * redangVideo.Position.TotalSeconds) / _curVideoTotalSeconds;
+                pixelWidth = (this.RangeSliderContainer.ActualWidth * mediaElementVideo.Position.TotalSeconds) / _curVideoTotalSeconds;
                 MoveDragThumb(pixelWidth);
             }
         }
