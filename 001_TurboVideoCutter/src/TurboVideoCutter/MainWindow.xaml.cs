@@ -102,7 +102,7 @@ namespace VideoTrimWpf
             _timerWaitForCropWinClose.Interval = TimeSpan.FromMilliseconds(100);
             _timerWaitForCropWinClose.Tick += new EventHandler(_timerWaitForCropWinClose_Tick);
 
-            int bInit = 0;
+            int nIFrameGrabberInit = 0;
             int nFrcInit = 0;
             int nCuda = 0;
             uint nCudaSupported = 0;
@@ -175,12 +175,12 @@ namespace VideoTrimWpf
 
             try
             {
-                MVRTL.m_trimerEngine.InitIFrameGrabber(sShowIFrameGrabber, ref bInit);
+                MVRTL.m_trimerEngine.InitIFrameGrabber(sShowIFrameGrabber, ref nIFrameGrabberInit);
             }
             catch (Exception)
             {
             }
-            if (bInit == 0)
+            if (nIFrameGrabberInit == 0)
             {
                 m_bIFrameGrabberInitialized = false;
             }
@@ -455,15 +455,15 @@ namespace VideoTrimWpf
 
             //create context menu for small buttons
             ContextMenu menHelp = new ContextMenu();
-            MenuItem menuItem0 = new MenuItem();
-            menuItem0.Header = VideoTrimWpf.Properties.Resources.OnlineHelpMenuText;
-            menuItem0.Click += new RoutedEventHandler(onlineHelpItem_Click);
-            menHelp.Items.Add(menuItem0);
+            MenuItem menuItemOnlineHelp = new MenuItem();
+            menuItemOnlineHelp.Header = VideoTrimWpf.Properties.Resources.OnlineHelpMenuText;
+            menuItemOnlineHelp.Click += new RoutedEventHandler(onlineHelpItem_Click);
+            menHelp.Items.Add(menuItemOnlineHelp);
 
-            MenuItem menuItem1 = new MenuItem();
-            menuItem1.Header = VideoTrimWpf.Properties.Resources.AboutBoxText;
-            menuItem1.Click += new RoutedEventHandler(aboutMenuItem_Click);
-            menHelp.Items.Add(menuItem1);
+            MenuItem menuItemAbout = new MenuItem();
+            menuItemAbout.Header = VideoTrimWpf.Properties.Resources.AboutBoxText;
+            menuItemAbout.Click += new RoutedEventHandler(aboutMenuItem_Click);
+            menHelp.Items.Add(menuItemAbout);
 
             btnHelp.ContextMenu = menHelp;
 
@@ -536,8 +536,7 @@ namespace VideoTrimWpf
 
         private void ShowHideOtherFeatures()
         {
-            String sShowPath1 = sShowIFrameGrabber;
-            if (System.IO.File.Exists(sShowPath1))
+            if (System.IO.File.Exists(sShowIFrameGrabber))
             {
                 btnGrabIFrame.Visibility = Visibility.Visible;
             }
@@ -547,8 +546,7 @@ namespace VideoTrimWpf
             }
 
 
-            String sShowPath2 = sShowFlipResCrop;
-            if (System.IO.File.Exists(sShowPath2))
+            if (System.IO.File.Exists(sShowFlipResCrop))
             {
                 btnFlipResCrop.Visibility = Visibility.Visible;
             }
@@ -611,7 +609,7 @@ namespace VideoTrimWpf
         }
 
 
-        private void HideThumnailGrid()
+        private void HideThumbnailGrid()
         {
             if (m_bMVplayerSupported)
             {
@@ -653,7 +651,7 @@ namespace VideoTrimWpf
         {
             if (_curVideoSource != null)
             {
-                HideThumnailGrid();
+                HideThumbnailGrid();
                 PauseMediaIfPlaying(true);
 
                 //calculate sizes
@@ -1104,8 +1102,8 @@ namespace VideoTrimWpf
                 if (WriteUpdateListToXML(m_xmlUpdatesLog))
                 {
                     //Create update service instance
-                    string userDirPath = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-                    string appUpdaterPath = System.IO.Path.Combine(userDirPath, APPUPDATER); //AppUpdater.exe
+                    string sAppDirPath = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                    string appUpdaterPath = System.IO.Path.Combine(sAppDirPath, APPUPDATER); //AppUpdater.exe
 
                     if (System.IO.File.Exists(appUpdaterPath))
                     {
@@ -1300,7 +1298,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        mediaElementVideo.Position = new TimeSpan((long)(dPos * 10000000));
+                        mediaElementVideo.Position = new TimeSpan((long)(dPos * TimeSpan.TicksPerSecond));
                     }
                 }
                 sldrPreview.Value = sldrPreview.SelectionStart;
@@ -1335,7 +1333,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        mediaElementVideo.Position = new TimeSpan((long)(dPos * 10000000));
+                        mediaElementVideo.Position = new TimeSpan((long)(dPos * TimeSpan.TicksPerSecond));
                     }
                 }
                 sldrPreview.Value = sldrPreview.SelectionEnd;
@@ -1368,8 +1366,6 @@ namespace VideoTrimWpf
                 }
             }
             sldrPreview.Value = 0;
-            ShowPlayTime(true, 0);
-
             ShowPlayTime(true, 0);
             m_MVPreviewState = MV_PREVIEW_STATE.STOPPED;
             UpdatePlayUI();
@@ -1440,7 +1436,7 @@ namespace VideoTrimWpf
 
         private ulong ScaleUpToULong(double position)
         {
-            return (ulong)((double)position * m_dMVPlayerScaleFactor);
+            return (ulong)(position * m_dMVPlayerScaleFactor);
         }
 
         private void GoToPrevFrame()
@@ -1450,7 +1446,7 @@ namespace VideoTrimWpf
                 return; 
             }
 
-            HideThumnailGrid();
+            HideThumbnailGrid();
 
             if (m_bMVplayerSupported)
             {
@@ -1511,13 +1507,13 @@ namespace VideoTrimWpf
                     {
                         if (nPosInSecPrev > fPosInSecEnd)
                         {
-                            mediaElementVideo.Position = new TimeSpan((long)fPosInSecEnd * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)fPosInSecEnd * TimeSpan.TicksPerSecond);
                             sldrPreview.Value = sldrPreview.SelectionEnd;
                             ShowPlayTime(true, fPosInSecEnd);
                         }
                         else
                         {
-                            mediaElementVideo.Position = new TimeSpan((long)nPosInSecPrev * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)nPosInSecPrev * TimeSpan.TicksPerSecond);
                             sldrPreview.Value = nPosInSecPrev / _curVideoSource.TsTotalSourceSeconds;
                             ShowPlayTime(true, nPosInSecPrev);
                         }
@@ -1536,7 +1532,7 @@ namespace VideoTrimWpf
                 return; 
             }
 
-            HideThumnailGrid();
+            HideThumbnailGrid();
 
             if (m_bMVplayerSupported)
             {
@@ -1598,13 +1594,13 @@ namespace VideoTrimWpf
                     {
                         if (nPosInSecNext > fPosInSecEnd)
                         {
-                            mediaElementVideo.Position = new TimeSpan((long)fPosInSecEnd * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)fPosInSecEnd * TimeSpan.TicksPerSecond);
                             sldrPreview.Value = sldrPreview.SelectionEnd;
                             ShowPlayTime(true, fPosInSecEnd);
                         }
                         else
                         {
-                            mediaElementVideo.Position = new TimeSpan((long)nPosInSecNext * 10000000);
+                            mediaElementVideo.Position = new TimeSpan((long)nPosInSecNext * TimeSpan.TicksPerSecond);
                             sldrPreview.Value = nPosInSecNext / _curVideoSource.TsTotalSourceSeconds;
                             ShowPlayTime(true, nPosInSecNext);
                         }
@@ -1674,7 +1670,7 @@ namespace VideoTrimWpf
             }
             else
             {
-                HideThumnailGrid();
+                HideThumbnailGrid();
                 double fPosInSec = GetSecondsPlayed();
                 double fPos = fPosInSec / _curVideoSource.TsTotalSourceSeconds;
                 if (fPos >= sldrPreview.SelectionEnd)
@@ -2043,7 +2039,6 @@ namespace VideoTrimWpf
             resetSliderAndGrids();
             _curVideoSource = null;
             Mouse.OverrideCursor = null;
-            return ;
         }
 
         private bool _IsSeekingMedia;
@@ -2158,9 +2153,9 @@ namespace VideoTrimWpf
                         _curVideoSource = null;
                         return;
                     }
-                    InitPlayerSliderBar((double)fTotalDurationSeconds);
-                    _curVideoSource.OutPointSeconds = (double)fTotalDurationSeconds;
-                    UpdateSourceVideoInfo(_curVideoSource.VideoFilePath, (double)fTotalDurationSeconds);
+                    InitPlayerSliderBar(fTotalDurationSeconds);
+                    _curVideoSource.OutPointSeconds = fTotalDurationSeconds;
+                    UpdateSourceVideoInfo(_curVideoSource.VideoFilePath, fTotalDurationSeconds);
                     EnablePlayerButtons(true);
                 }
                 else
@@ -2261,7 +2256,7 @@ namespace VideoTrimWpf
             }
             else
             {
-                textBlockVideoFrameRate.Text = ("");
+                textBlockVideoFrameRate.Text = "";
             }
         }
 
@@ -2281,28 +2276,28 @@ namespace VideoTrimWpf
 
         private void mediaElementVideo_MediaOpened(object sender, RoutedEventArgs e)
         {
-            System.TimeSpan tst;
+            System.TimeSpan tsDuration;
             if (mediaElementVideo.NaturalDuration.HasTimeSpan)
             {
-                tst = mediaElementVideo.NaturalDuration.TimeSpan;
-                InitPlayerSliderBar(tst.TotalSeconds);
+                tsDuration = mediaElementVideo.NaturalDuration.TimeSpan;
+                InitPlayerSliderBar(tsDuration.TotalSeconds);
 
                 //assume outpoint is total duration
-                _curVideoSource.OutPointSeconds = tst.TotalSeconds;
+                _curVideoSource.OutPointSeconds = tsDuration.TotalSeconds;
 
                 //make crop window size right
                 vid_width = mediaElementVideo.NaturalVideoWidth;
                 vid_height = mediaElementVideo.NaturalVideoHeight;
                 ControlHostResize(true);
 
-                InitPlayerSliderBar(tst.TotalSeconds);
+                InitPlayerSliderBar(tsDuration.TotalSeconds);
 
                 ShowVideoSourceInfo();
                 UpdateStartEndText();
                 SetKeyboardFocus();
                 m_nSuccessfulTrims = 0;
 
-                UpdateSourceVideoInfo(_curVideoSource.VideoFilePath, tst.TotalSeconds);
+                UpdateSourceVideoInfo(_curVideoSource.VideoFilePath, tsDuration.TotalSeconds);
                 EnablePlayerButtons(true);
             }
         }
@@ -2383,7 +2378,7 @@ namespace VideoTrimWpf
             }
             else
             {
-                HideThumnailGrid();
+                HideThumbnailGrid();
             }
         }
         private void UpdateStartEndText(bool bStart)
@@ -2473,8 +2468,8 @@ namespace VideoTrimWpf
                 return;
             }
 
-            double dPosInSec = (double)GetSecondsPlayed();
-            double dCurPos = dPosInSec / (double)(_curVideoSource.TsTotalSourceSeconds);
+            double dPosInSec = GetSecondsPlayed();
+            double dCurPos = dPosInSec / _curVideoSource.TsTotalSourceSeconds;
             if (dCurPos < sldrPreview.SelectionStart)
             {
                 SeekToSelectionStart();
@@ -2484,7 +2479,7 @@ namespace VideoTrimWpf
                 SeekToSelectionStart();
             }
             
-            double dInTime = sldrPreview.SelectionStart * (double)(_curVideoSource.TsTotalSourceSeconds);
+            double dInTime = sldrPreview.SelectionStart * _curVideoSource.TsTotalSourceSeconds;
             if (_curVideoSource.InPointSeconds != dInTime)
             {
                 _curVideoSource.InPointSeconds = dInTime;
@@ -2516,7 +2511,7 @@ namespace VideoTrimWpf
 
             if (sldrPreview != null)
             {
-                double dOutTime = sldrPreview.SelectionEnd * (double)(_curVideoSource.TsTotalSourceSeconds);
+                double dOutTime = sldrPreview.SelectionEnd * _curVideoSource.TsTotalSourceSeconds;
                 if (_curVideoSource.OutPointSeconds != dOutTime)
                 {
                     _curVideoSource.OutPointSeconds = dOutTime;
@@ -2579,7 +2574,7 @@ namespace VideoTrimWpf
                 return;
             }
 
-            HideThumnailGrid();
+            HideThumbnailGrid();
 
             SeekMediaToSliderPos();
 
@@ -2611,7 +2606,7 @@ namespace VideoTrimWpf
 
             if (sldrPreview != null)
             {
-                double dSeekPos = sldrPreview.Value * (double)(_curVideoSource.TsTotalSourceSeconds);
+                double dSeekPos = sldrPreview.Value * _curVideoSource.TsTotalSourceSeconds;
 
                 if (m_bMVplayerSupported)
                 {
@@ -2638,7 +2633,7 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        mediaElementVideo.Position = new TimeSpan((long)(dSeekPos * 10000000));
+                        mediaElementVideo.Position = new TimeSpan((long)(dSeekPos * TimeSpan.TicksPerSecond));
                         ShowPlayTime(true, dSeekPos);
                     }
                 }
@@ -2684,9 +2679,7 @@ namespace VideoTrimWpf
         public static int RoundTimeSpanSecond(System.TimeSpan timespan)
         {
             double second = timespan.Seconds + timespan.Milliseconds / 1000.0;
-            int intVal = (int)Math.Round(second, MidpointRounding.AwayFromZero); //rounding off second according to millisecond
-
-            return intVal;
+            return (int)Math.Round(second, MidpointRounding.AwayFromZero); //rounding off second according to millisecond
         }
 
         private string GetVideoTimeString(BoundedMediaTimelineSlider slider, bool bStartLoc)
@@ -2704,15 +2697,14 @@ namespace VideoTrimWpf
                     {
                         dTimePos = slider.SelectionEnd;
                     }
-                    string Str = FormatDuration(TimeSpan.FromSeconds((double)(dTimePos * _curVideoSource.TsTotalSourceSeconds)));
-                    return Str;
+                    return FormatDuration(TimeSpan.FromSeconds(dTimePos * _curVideoSource.TsTotalSourceSeconds));
                 }
                 else
                 {
-                    return ("");
+                    return "";
                 }
             }
-            return ("");
+            return "";
         }
 
         private void TrimSelectedRegion()
@@ -2788,8 +2780,8 @@ namespace VideoTrimWpf
             if (freeSpace < estimateOutSize)
             {
                 //the free space has shortage
-                double fShortageMB = ((double)((estimateOutSize - freeSpace) / (1024.0 * 1024.0)));
-                string sShortageMB = string.Format("{0:0.0}", fShortageMB) + "MB";
+                double dShortageMB = (estimateOutSize - freeSpace) / (1024.0 * 1024.0);
+                string sShortageMB = string.Format("{0:0.0}", dShortageMB) + "MB";
                 HyperlinkMessageBox msgBox = new HyperlinkMessageBox(VideoTrimWpf.Properties.Resources.NotEnoughFreeSpaceStrFormat(sShortageMB), VideoTrimWpf.Properties.Resources.MVAppTitle, this);
                 msgBox.ShowDialog();
                 return false;
@@ -2873,13 +2865,13 @@ namespace VideoTrimWpf
                 UpdateMuteAudioBtn(false/*not ready to unmute*/);
             }
         }
-        private void SetPlayerVolume(double dblVl)
+        private void SetPlayerVolume(double dVolume)
         {
             if (m_bMVplayerSupported)
             {
                 try
                 {
-                    MVRTL.m_trimerEngine.SetMVPlayerVolume(dblVl);
+                    MVRTL.m_trimerEngine.SetMVPlayerVolume(dVolume);
                 }
                 catch (Exception)
                 {
@@ -2892,7 +2884,7 @@ namespace VideoTrimWpf
                 {
                     return;
                 }
-                mediaElementVideo.Volume = dblVl;
+                mediaElementVideo.Volume = dVolume;
             }
         }
         internal void UnmuteAudio()
@@ -3080,12 +3072,12 @@ namespace VideoTrimWpf
         {
             if (m_bFRCInitialized)
             {
-                string sName_tmp = System.IO.Path.GetFileName(_curVideoSource.VideoFilePath);
+                string sFileName = System.IO.Path.GetFileName(_curVideoSource.VideoFilePath);
                 if (bFlipResize)
                 {
                     try
                     {
-                        if(!GetOutputFileName(sName_tmp, "_(flipped)_", out sFlippedPath))
+                        if(!GetOutputFileName(sFileName, "_(flipped)_", out sFlippedPath))
                         {
                             return;
                         }
@@ -3104,7 +3096,7 @@ namespace VideoTrimWpf
                 {
                     try
                     {
-                        if(!GetOutputFileName(sName_tmp, "_(resized)_", out sResizedPath))
+                        if(!GetOutputFileName(sFileName, "_(resized)_", out sResizedPath))
                         {
                             return;
                         }
@@ -3185,20 +3177,20 @@ namespace VideoTrimWpf
 
         private void _timerCheckGrabberProgress_Tick(Object sender, EventArgs e)
         {
-            double fProgVal = 0;
+            double dProgressVal = 0;
             try
             {
-                MVRTL.m_trimerEngine.GetIFrameGrabbingProgress(ref fProgVal);
-                _progBar.SetProgressBarValue(fProgVal / 100.0);
-                Console.WriteLine(fProgVal / 100.0);
-				Toolbox.Utils.MVLOG("\nProgress \n" +  fProgVal.ToString());
+                MVRTL.m_trimerEngine.GetIFrameGrabbingProgress(ref dProgressVal);
+                _progBar.SetProgressBarValue(dProgressVal / 100.0);
+                Console.WriteLine(dProgressVal / 100.0);
+				Toolbox.Utils.MVLOG("\nProgress \n" +  dProgressVal.ToString());
             }
             catch (Exception)
             {
             }
 
 
-            if (fProgVal >= 100)
+            if (dProgressVal >= 100)
             {
                 _timerCheckGrabberProgress.Stop();
                 try
@@ -3532,11 +3524,11 @@ namespace VideoTrimWpf
 			string sUseFolder = System.IO.Path.GetTempPath();
 
 			string sNameBase = _curVideoSource.VideoFilePath;
-            int nLg = sNameBase.LastIndexOf("\\");
+            int nLastBackslash = sNameBase.LastIndexOf("\\");
             string sName = DEFAULT_THUMB_NAME;
-            if (nLg != -1)
+            if (nLastBackslash != -1)
             {
-                sName = sNameBase.Substring(nLg + 1);
+                sName = sNameBase.Substring(nLastBackslash + 1);
             }
 
             string sPath = System.IO.Path.Combine(sUseFolder, sName + DEFAULT_THUMB_EXT);
@@ -3562,7 +3554,7 @@ namespace VideoTrimWpf
             int nIdx = 0;
             while (System.IO.File.Exists(sPath))
             {
-                string sNewName = sName + nIdx.ToString(); ;
+                string sNewName = sName + nIdx.ToString();
                 sPath = System.IO.Path.Combine(sUseFolder, sNewName + DEFAULT_PROJECT_EXT);
                 nIdx++;
             }
@@ -3590,8 +3582,7 @@ namespace VideoTrimWpf
                     hr++;
                 }
             }
-            var str = string.Format("{0:D2}:{1:D2}:{2:D2}", hr, min, sec);
-            return str;
+            return string.Format("{0:D2}:{1:D2}:{2:D2}", hr, min, sec);
         }
 
         private bool ValidInOutPoint(VideoSource vs)
@@ -3722,10 +3713,10 @@ namespace VideoTrimWpf
 
             for (i = 0; i < addonCnt; i++)
             {
-                uint addonInfo = 0;
+                uint uCurAddonId = 0;
                 try
                 {
-                    MVRTL.m_trimerEngine.GetAddonIdAt(i, ref addonInfo);
+                    MVRTL.m_trimerEngine.GetAddonIdAt(i, ref uCurAddonId);
                 }
                 catch (Exception)
                 {
@@ -3734,7 +3725,7 @@ namespace VideoTrimWpf
                     
                 
 
-                if (uAddonId == addonInfo)
+                if (uAddonId == uCurAddonId)
                 {
                     MVRTL.m_trimerEngine.GetExportAddonUIPathAt(i, ref sUIPath);
                     LoadShareDialog( sUIPath );
@@ -4113,14 +4104,12 @@ namespace VideoTrimWpf
             _progBar = new Toolbox.BlockingProgressBar();
             _progBar.DialogMargin = new Thickness(0, 0, 0, 0);
 
-            DependencyObject temp = VisualTreeHelper.GetParent(_progBar);
-            Window parentWindow = this as Window;
 
 
             m_progWindow = new Window();
             m_progWindow.Name = "winBlockProgressBar";
             m_progWindow.ShowInTaskbar = false;
-            m_progWindow.Owner = parentWindow;
+            m_progWindow.Owner = this;
             m_progWindow.WindowStyle = WindowStyle.None;
             m_progWindow.Content = _progBar;
             m_progWindow.SizeToContent = System.Windows.SizeToContent.WidthAndHeight;
@@ -4321,12 +4310,12 @@ namespace VideoTrimWpf
         {
             if (bThumbnailNeed)
             {
-                int nPposLeft = 0;
-                int nPposTop = 0;
+                int nPosLeft = 0;
+                int nPosTop = 0;
                 try
                 {
                      MVRTL.m_trimerEngine.GenerateVideoThumbnail(m_sVidSrcForThumb, m_sThumbnailPath,
-                                                                 0, nPposLeft, nPposTop);
+                                                                 0, nPosLeft, nPosTop);
                 }
                 catch (Exception exc)
                 {
@@ -4499,20 +4488,20 @@ namespace VideoTrimWpf
             string sFileName = defaultName.Substring(0, nIndex);
             string sFileExt = defaultName.Substring(nIndex);
 
-            string bFilename = sFileName;
-            string outPath = System.IO.Path.Combine(sFilePath, bFilename + sFileExt);
+            string sOutName = sFileName;
+            string outPath = System.IO.Path.Combine(sFilePath, sOutName + sFileExt);
             int i = 1;
             if (System.IO.File.Exists(m_sShowInOutTimestamp))
             {
-                bFilename = sFileName + appendText + textBlockSelectionStart.Text + "-" + textBlockSelectionEnd.Text;
-                bFilename = bFilename.Replace(":", "");
-                outPath = System.IO.Path.Combine(sFilePath, bFilename + sFileExt);
+                sOutName = sFileName + appendText + textBlockSelectionStart.Text + "-" + textBlockSelectionEnd.Text;
+                sOutName = sOutName.Replace(":", "");
+                outPath = System.IO.Path.Combine(sFilePath, sOutName + sFileExt);
                 //update to use new name
-                sFileName = bFilename;
+                sFileName = sOutName;
                 while (System.IO.File.Exists(outPath))
                 {
-                    bFilename = sFileName + appendText + i.ToString("00");
-                    outPath = System.IO.Path.Combine(sFilePath, bFilename + sFileExt);
+                    sOutName = sFileName + appendText + i.ToString("00");
+                    outPath = System.IO.Path.Combine(sFilePath, sOutName + sFileExt);
                     i++;
                 }
             }
@@ -4520,13 +4509,13 @@ namespace VideoTrimWpf
             {
                 do
                 {
-                    bFilename = sFileName + appendText + i.ToString("00");
-                    outPath = System.IO.Path.Combine(sFilePath, bFilename + sFileExt);
+                    sOutName = sFileName + appendText + i.ToString("00");
+                    outPath = System.IO.Path.Combine(sFilePath, sOutName + sFileExt);
                     i++;
                 } while (System.IO.File.Exists(outPath));
             }
 
-            _curVideoSource.Title = bFilename;
+            _curVideoSource.Title = sOutName;
             sOutputFile = outPath;
             return true;
         }
@@ -4600,7 +4589,6 @@ namespace VideoTrimWpf
         private void tbxTitle_KeyDown(object sender, KeyEventArgs e)
         {
             System.Windows.Controls.TextBox txttitle = (System.Windows.Controls.TextBox)sender;
-            System.Windows.Controls.Button btnTStle = (Button)txttitle.FindName("btnRename");
             DragDropListBoxItem li = VisualTreeWalker.FindVisualParent<DragDropListBoxItem>(txttitle);
             VideoSource data = txttitle.DataContext as VideoSource;
             switch (e.Key)
@@ -4803,9 +4791,9 @@ namespace VideoTrimWpf
                     {
                         return;
                     }
-                    DataTemplate tmp = cp.ContentTemplate;
+                    DataTemplate myDataTemplate = cp.ContentTemplate;
 
-                    System.Windows.Controls.TextBox txttitle = (System.Windows.Controls.TextBox)tmp.FindName("tbxTitle", cp);
+                    System.Windows.Controls.TextBox txttitle = (System.Windows.Controls.TextBox)myDataTemplate.FindName("tbxTitle", cp);
                     txttitle.Focus();
                 }
             }
@@ -4817,7 +4805,7 @@ namespace VideoTrimWpf
                 VideoSource data = listboxSaveList.SelectedItem as VideoSource;
                 if (data != null)
                 {
-                    HideThumnailGrid();
+                    HideThumbnailGrid();
                     PauseMediaIfPlaying(false);
                     _curVideoSource = new VideoSource(data);
                     _prevVideoSource = new VideoSource(data);
@@ -4835,8 +4823,8 @@ namespace VideoTrimWpf
                     }
                     else
                     {
-                        System.TimeSpan tst = mediaElementVideo.NaturalDuration.TimeSpan;
-                        InitPlayerSliderBar(tst.TotalSeconds);
+                        System.TimeSpan tsDuration = mediaElementVideo.NaturalDuration.TimeSpan;
+                        InitPlayerSliderBar(tsDuration.TotalSeconds);
                     }
                     SeekToSelectionStart();
                     if (m_bMVplayerSupported)
