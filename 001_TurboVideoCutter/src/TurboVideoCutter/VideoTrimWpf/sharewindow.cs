@@ -78,7 +78,7 @@ namespace VideoTrimWpf
             SetProductNameToTab(VideoTrimWpf.Properties.Resources.MVAppTitle);
 
             // set some parameters
-            double DurationSeconds = (double)(_videoSource.OutPointSeconds - _videoSource.InPointSeconds);
+            double DurationSeconds = _videoSource.OutPointSeconds - _videoSource.InPointSeconds;
             SetLongestTalmedorInfoToTab((float)DurationSeconds);
             System.Collections.ArrayList arr = new System.Collections.ArrayList();
             arr.Add(_videoSource.Title);
