@@ -384,7 +384,7 @@ namespace VideoTrimWpf
         {
             if (_curVideoSource != null)
             {
-                _curVideoSource.GetOutputLength();
+                return _curVideoSource.GetOutputLength();
             }
             return 0;
         }
@@ -1502,14 +1502,14 @@ namespace VideoTrimWpf
                     {
                         nPosInSecPrev--;
                     }
-                    double fPosInSecEnd = sldrPreview.SelectionEnd * _curVideoSource.TsTotalSourceSeconds;
+                    double fPosInSecStart = sldrPreview.SelectionStart * _curVideoSource.TsTotalSourceSeconds;
 
                     {
-                        if (nPosInSecPrev > fPosInSecEnd)
+                        if (nPosInSecPrev < fPosInSecStart)
                         {
-                            mediaElementVideo.Position = new TimeSpan((long)fPosInSecEnd * TimeSpan.TicksPerSecond);
-                            sldrPreview.Value = sldrPreview.SelectionEnd;
-                            ShowPlayTime(true, fPosInSecEnd);
+                            mediaElementVideo.Position = new TimeSpan((long)(fPosInSecStart * TimeSpan.TicksPerSecond));
+                            sldrPreview.Value = sldrPreview.SelectionStart;
+                            ShowPlayTime(true, fPosInSecStart);
                         }
                         else
                         {
@@ -4654,7 +4654,7 @@ namespace VideoTrimWpf
             string oldFileName = vs.OutputFilePath;
             int nLastBackslash = oldFileName.LastIndexOf("\\") + 1;
             string sFilePath = oldFileName.Substring(0, nLastBackslash);
-            string newFileName = sFilePath + vs.Title + ".mp4";
+            string newFileName = sFilePath + vs.Title + System.IO.Path.GetExtension(oldFileName);
             if (System.IO.File.Exists(newFileName))
             {
                 HyperlinkMessageBox msgBox = new HyperlinkMessageBox("'" + vs.Title + "' - " + VideoTrimWpf.Properties.Resources.MessageFileNameAlreadyExists, VideoTrimWpf.Properties.Resources.MVAppTitle, this);

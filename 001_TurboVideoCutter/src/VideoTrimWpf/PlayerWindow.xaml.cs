@@ -1020,6 +1020,7 @@ namespace VideoTrimWpf
         void LoadVideoPlayer()
         {
             this.mediaElementVideo.ScrubbingEnabled = true;
+            mediaElementVideo.MediaOpened -= new RoutedEventHandler(mediaElementVideo_MediaOpened);
             mediaElementVideo.MediaOpened += new RoutedEventHandler(mediaElementVideo_MediaOpened);
             this.mediaElementVideo.Visibility = System.Windows.Visibility.Visible;
             TrimInfo info = _arTrimFilesInfo[m_nCurVideoIndex] as TrimInfo;
@@ -1043,7 +1044,7 @@ namespace VideoTrimWpf
 
                 sldrPreview.Maximum = _curVideoTotalSeconds;
                 sldrPreview.SmallChange = 1;
-                sldrPreview.LargeChange = Math.Min(10, videoDuration.Seconds / 10);
+                sldrPreview.LargeChange = Math.Min(10, videoDuration.TotalSeconds / 10);
             }
         }
 
@@ -1248,7 +1249,7 @@ namespace VideoTrimWpf
                 //first item. add after next
                 int nextIdx = Convert.ToInt32(_arIconsIndex[idx + 1]);
                 nEndDis = nextIdx - Convert.ToInt32(_arIconsIndex[idx]);
-                if (nEndDis == 1)
+                if (nEndDis == 2)
                 {
                     //only one empty space between last two items, add the unshown one
                     int idxToAdd = Convert.ToInt32(_arIconsIndex[idx]) + 1;
@@ -1276,7 +1277,7 @@ namespace VideoTrimWpf
                 //last item. add before
                 int beforeIdx = Convert.ToInt32(_arIconsIndex[idx - 1]);
                 int nStartDis = Convert.ToInt32(_arIconsIndex[idx]) - beforeIdx;
-                if (nStartDis == 1)
+                if (nStartDis == 2)
                 {
                     //only one empty space between last two items, add the unshown one
                     int idxToAdd = Convert.ToInt32(_arIconsIndex[idx]) - 1;
@@ -1293,7 +1294,7 @@ namespace VideoTrimWpf
                     for (int i = 0; i < nCount; i++)
                     {
                         int idxToAdd = Convert.ToInt32(_arIconsIndex[idx]) - i - 1;
-                        InsertNewIconToList((idx + i), _filePaths[idxToAdd]);
+                        InsertNewIconToList(idx, _filePaths[idxToAdd]);
                     }
 
                     return;
@@ -1311,13 +1312,13 @@ namespace VideoTrimWpf
                     for (int i = 0; i < nBeforeNewCount; i++)
                     {
                         int idxToAdd = Convert.ToInt32(_arIconsIndex[idx]) - i - 1;
-                        InsertNewIconToList((idx + i), _filePaths[idxToAdd]);
+                        InsertNewIconToList(idx, _filePaths[idxToAdd]);
                     }
                 }
 
                 int afterIdx = Convert.ToInt32(_arIconsIndex[idx + 1]);
                 nEndDis = afterIdx - Convert.ToInt32(_arIconsIndex[idx]);
-                if (nEndDis == 1)
+                if (nEndDis == 2)
                 {
                     //only one empty space between last two items, add the unshown one
                     int idxToAdd = Convert.ToInt32(_arIconsIndex[idx]) + 1;
