@@ -294,6 +294,8 @@ namespace AppUpdater
                 App.UPDATE_TASK task = (App.UPDATE_TASK)_pendingUpdates[nIndex];
                 int retVal = 0;
                 _mvAppUpdater.RunUpdate(task.sURL, task.sExtra, task.nType, "UpdateDownloaded", "UpdateUnpacked", out task.nID, out retVal);
+                _curUpdateTaskID = task.nID;
+                _curUpdateTaskType = (int)task.nType;
                 if (0 == retVal)
                 {
                     Utils.MVLOG("Fail to run update");
@@ -301,8 +303,6 @@ namespace AppUpdater
                 }
                 Utils.MVLOG("updating from url:" + task.sURL);
                 _pendingUpdates[nIndex] = task;
-                _curUpdateTaskID = task.nID;
-                _curUpdateTaskType = (int)task.nType;
             }
             else
             {
