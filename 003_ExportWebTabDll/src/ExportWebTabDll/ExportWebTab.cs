@@ -101,6 +101,10 @@ namespace ExportWebTabDll
                     {
                         ShowMessage("The clip could not be uploaded: " + e.Message);
                     }
+                    if (response != null)
+                    {
+                        response.Close();
+                    }
                     return;
                 }
             }
